@@ -73,8 +73,9 @@ namespace UnityEngine
 
         static void Deliver(Collider2D to, string message, object argument)
         {
+            var body = Body(to);
             to.gameObject.Message(message, argument);
-            if (Body(to) != to.gameObject) Body(to).Message(message, argument);
+            if (body != to.gameObject) body.Message(message, argument);
         }
 
         public static bool Contact(GameObject a, GameObject b, bool touching)
