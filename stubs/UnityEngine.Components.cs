@@ -66,7 +66,7 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Collider2D ColliderOf(GameObject go) =>
-            go.Hierarchy().Where(g => g.activeInHierarchy).SelectMany(g => g._components).OfType<Collider2D>().FirstOrDefault(c => c.enabled);
+            go.transform.GetComponentsInChildren<Collider2D>().FirstOrDefault(c => c.enabled);
 
         // The collider's object and its body's object hear of it; the other side is named by its body.
         static GameObject Body(Collider2D c) => c.gameObject.Nearest<Rigidbody2D>() ?? c.gameObject;

@@ -263,7 +263,7 @@ namespace UnityEngine
         }
 
         static List<MonoBehaviour> Behaviours() =>
-            Objects.Where(g => g.activeInHierarchy).SelectMany(g => g._components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
+            Object.FindObjectsByType<MonoBehaviour>(FindObjectsSortMode.None).Where(b => b.enabled).ToList();
 
         static void Each(string message)
         {
