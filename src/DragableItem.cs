@@ -50,9 +50,9 @@ public class DragableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     private void Update()
     {
-        // Scroll is read per rendered frame and consumed in FixedUpdate so the value survives
-        // until a physics step.
-        _lastScrollValue = Mouse.current.scroll.ReadValue().y;
+        // Scroll is added up per rendered frame and consumed in FixedUpdate so every notch
+        // survives until a physics step.
+        _lastScrollValue += Mouse.current.scroll.ReadValue().y;
     }
 
     private void FixedUpdate()
@@ -83,8 +83,7 @@ public class DragableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
                 _currentRotation += _lastScrollValue * _scrollRotationSpeed * Time.fixedDeltaTime;
                 Debug.Log($"Cached ScrollWheel: {_lastScrollValue}");
                 Debug.Log($"Rotation moved by: {_currentRotation}");
-                // Cleared so one wheel notch rotates once, not on every physics step until Update
-                // overwrites it.
+                // Cleared so one wheel notch rotates once, not on every physics step.
                 _lastScrollValue = 0f;
             }
             // Rotation is driven through the rigidbody so the piece still collides while turning.
@@ -107,6 +106,8 @@ public class DragableItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         _currentRotation = _rb.rotation;
         _rb.linearVelocity = Vector2.zero;
         _rb.angularVelocity = 0f;
+        // Scroll added up while not held does not turn the piece.
+        _lastScrollValue = 0f;
     }
 
     public void OnPointerUp(PointerEventData eventData)

@@ -131,9 +131,8 @@ public class Spawner : MonoBehaviour
                 }
                 else
                 {
-                    // The chapter counter has no upper bound, so a standing tower after chapter
-                    // five keeps incrementing it and raising OnChapterStart every frame.
-                    if (TowerStanding)
+                    // A standing tower advances the chapter, up to the fifth and last.
+                    if (TowerStanding && _currentChapter < 5)
                     {
                         _currentChapter++;
                         OnChapterStart.Invoke(_currentChapter);

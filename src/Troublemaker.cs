@@ -67,9 +67,11 @@ public class Troublemaker : MonoBehaviour
             return;
         }
 
+        // The previous pick stops calling back before a new one is listened to.
+        _currentTroubleItem?.OnProblematicStart.RemoveListener(TroubleStart);
+        _currentTroubleItem?.OnProblematicEnd.RemoveListener(TroubleDone);
         _currentTroubleItem = canStartList[Random.Range(0, canStartList.Length)];
         _currentTroubleItem.StartWarning();
-        // Listeners are added on every pick, so an item picked repeatedly registers them again.
         _currentTroubleItem.OnProblematicStart.AddListener(TroubleStart);
         _currentTroubleItem.OnProblematicEnd.AddListener(TroubleDone);
     }

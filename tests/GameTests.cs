@@ -93,7 +93,9 @@ public class PointerTests : Session
     [Fact]
     public void DraggedPieceFollowsThePointerAndRotates()
     {
-        Scenes.Start(1);
+        // Through the intro, whose settings set 60 frames a second.
+        Scenes.Start(0);
+        Run("wait 3.6");
         SpawnTwo();
         var body = Stone(1).transform.GetComponentsInChildren<SpriteRenderer>()[0];
         var rb = Stone(1).GetComponent<Rigidbody2D>();
@@ -109,6 +111,10 @@ public class PointerTests : Session
         // Each notch turns once, not at every physics step.
         Run("scroll 1", "scroll 1", "wait 0.1");
         Assert.Equal(turned + 16, rb.rotation, 2);
+        // Six frames hold one with no physics step; its notch is kept for the next step.
+        for (var i = 0; i < 6; i++) Run("scroll 1");
+        Run("wait 0.1");
+        Assert.Equal(turned + 64, rb.rotation, 2);
         // The tint stays while held off the piece, until release.
         Run("exit Stone1(Clone)");
         Assert.Equal(Color.grey, body.color);
