@@ -98,26 +98,22 @@ public class Spawner : MonoBehaviour
             {
                 if (_firstItems.Count > 0 && _currentChapter == 1)
                 {
-                    var item =
-                        Instantiate(_firstItems.Dequeue(), transform.position, Quaternion.identity);
+                    Instantiate(_firstItems.Dequeue(), transform.position, Quaternion.identity);
                     _currentTime = 0;
                 }
                 else if (_secondItems.Count > 0 && _currentChapter == 2)
                 {
-                    var item =
-                        Instantiate(_secondItems.Dequeue(), transform.position, Quaternion.identity);
+                    Instantiate(_secondItems.Dequeue(), transform.position, Quaternion.identity);
                     _currentTime = 0;
                 }
                 else if (_thirdItems.Count > 0 && _currentChapter == 3)
                 {
-                    var item =
-                        Instantiate(_thirdItems.Dequeue(), transform.position, Quaternion.identity);
+                    Instantiate(_thirdItems.Dequeue(), transform.position, Quaternion.identity);
                     _currentTime = 0;
                 }
                 else if (_fourthItems.Count > 0 && _currentChapter == 4)
                 {
-                    var item =
-                        Instantiate(_fourthItems.Dequeue(), transform.position, Quaternion.identity);
+                    Instantiate(_fourthItems.Dequeue(), transform.position, Quaternion.identity);
                     _currentTime = 0;
                 }
                 else if (_fifthItems.Count > 0 && _currentChapter == 5)
